@@ -362,6 +362,7 @@ namespace NorroVik
 
             if (!String.IsNullOrWhiteSpace(userSelectedPath) && flagIsSearchDone!=1)
             {
+                selectedFolderPath = userSelectedPath;
                 flagIsSearchDone = 1;
                 LoadFiles();
             }
@@ -487,6 +488,11 @@ namespace NorroVik
         public void ShowSearchResult(string resultHtml)
         {
             ChangeHtml(resultHtml);
+        }
+
+        public void Print(NSPrintInfo printInfo)
+        {
+            WebView.PrintOperation(printInfo).RunOperation();
         }
 
         public void ClearWebView()

@@ -25,6 +25,7 @@ namespace NorroVik
         {
             viewController = ContentViewController as ViewController;
             CheckLicense();
+            DisableArrows();
         }
         //******************************************
         //Public methods
@@ -141,13 +142,7 @@ namespace NorroVik
             NSPrintInfo nsPrintInfo = new NSPrintInfo();
             if (printPanel.RunModalWithPrintInfo(nsPrintInfo) == 1)
             {
-                NSAlert alert = new NSAlert()
-                {
-                    AlertStyle = NSAlertStyle.Critical,
-                    InformativeText = "We need to print the document here...",
-                    MessageText = "Print Document"
-                };
-                alert.RunModal();
+                viewController.Print(nsPrintInfo);
             }
         }
 
@@ -216,6 +211,7 @@ namespace NorroVik
         public void THome(NSObject sender)
         {
             viewController.DisplayHomeWK();
+            CheckHistoryCounter();
         }
 
         [Action("back:")]
@@ -233,12 +229,30 @@ namespace NorroVik
         [Action("license:")]
         public void TLicense(NSObject sender)
         {
+            NSTextField keyField = new NSTextField();
+            NSAlert alert = new NSAlert()
+            {
+                MessageText = "TormeRa",
+                InformativeText = "Please enter your license key:",
+                AccessoryView = keyField
+            };
+            alert.RunModal();
+            if (viewController.ActivateLicenseKey(keyField.StringValue) == 1)
+            {
+                viewController.LicenseKeyCompleted();
+            }
+            else
+            {
+                viewController.counterWrongLicense++;
+                viewController.RaiseWarning("The license key was not accepted.");
+            }
         }
 
         [Action("help:")]
         public void THelp(NSObject sender)
         {
             viewController.DisplayHelp();
+            CheckHistoryCounter();
         }
 
         [Action("stop:")]
@@ -304,6 +318,13 @@ namespace NorroVik
         }
 
 
+        [Action("ButtonClear:")]
+        void ButtonClear(NSObject sender)
+        {
+            viewController.Clear();
+        }
+
+
         [Action("ButtonPaste:")]
         void ButtonPaste(NSObject sender)
         {
@@ -316,6 +337,7 @@ namespace NorroVik
         void ButtonHome(NSObject sender)
         {
             viewController.DisplayHomeWK();
+            CheckHistoryCounter();
         }
 
         [Action("ButtonOpen:")]

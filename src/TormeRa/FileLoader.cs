@@ -49,7 +49,7 @@ namespace TormeRa
         
         public int GetFilesCount(string folderPath)
         {
-            string strAllExt = "";
+            string strAllExt = " ";
             int allFilesCount = 0;
 
             if(Preferences.Get("PCheckTxt", 1) == 1)
@@ -128,9 +128,9 @@ namespace TormeRa
                 foreach (string f in Directory.EnumerateFiles(path))
                 {
                     extension = GetFileExtension(f);
-                    // The extension passed in has no dot and is looked up as a substring of the
-                    // space-separated list built in GetFilesCount.
-                    if (allExtensions.IndexOf(extension) != -1)
+                    // The extension is looked up as " .ext " in the space-separated list built in
+                    // GetFilesCount, so "c" cannot match inside ".docx".
+                    if (allExtensions.IndexOf(" ." + extension + " ") != -1)
                     {
                         dirFilesList.Add(f);
                         allFiles++;
@@ -170,7 +170,7 @@ namespace TormeRa
                             foreach (string f in Directory.EnumerateFiles(d))
                             {
                                 extension = GetFileExtension(f);
-                                if (allExtensions.IndexOf(extension) != -1)
+                                if (allExtensions.IndexOf(" ." + extension + " ") != -1)
                                 {
                                     dirFilesList.Add(f);
                                     allFiles++;
@@ -603,13 +603,11 @@ namespace TormeRa
         public string GetTextFromXlsx(string filePath)
         {
             string excelText = "";
-            // EPPlus requires the license context to be set before an ExcelPackage is created.
-            ExcelPackage.LicenseContext = LicenseContext.NonCommercial;
             try
             {
                 using (var package = new ExcelPackage(new FileInfo(filePath)))
                 {
-                    
+                    package.Compatibility.IsWorksheets1Based = false;
                     int worksheetsCount = package.Workbook.Worksheets.Count;
                     for (int j = 0; j < worksheetsCount; j++)
                     {
