@@ -122,12 +122,16 @@ namespace NorroVik.Tests
         public void ALoadRefusesOtherWorkAndStopEndsIt()
         {
             App app = new App();
-            string docs = Docs("big.txt", new string('y', 60 * 1048576));
-            app.Send("selectFolder:", docs, "ButtonOpen:", "ButtonReload:", "TextFieldSearch=yy", "ButtonSearch:", "ButtonStop:");
+            string docs = Docs();
+            for (int i = 0; i < 40; i++)
+                File.WriteAllText(Path.Combine(docs, i + ".txt"), new string('y', 2 * 1048576));
+            app.Send("selectFolder:", docs, "ButtonOpen:", "ButtonReload:", "TextFieldSearch=yy", "ButtonSearch:");
             Assert.Contains("Another search is in process!", app.Output.ToString());
             Assert.Contains("Nothing to reload!", app.Output.ToString());
             Assert.Contains("Please wait until all files are processed.", app.Output.ToString());
 
+            app.WaitFor(() => app.Output.ToString().Contains(" 1%"));
+            app.Send("ButtonStop:");
             NSApplication.RunUntil(() => false, 1000);
             Assert.Equal(0, app.View.flagIsSearchDone);
             app.Send("ButtonSearch:");
