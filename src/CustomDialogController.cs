@@ -34,15 +34,17 @@ namespace NorroVik
         }
 
         /// <summary>
-        /// int.Parse throws on empty or non-numeric text, leaving the dialog open and later keys
-        /// unsaved.
+        /// A number box left empty or holding other text keeps its stored value.
         /// </summary>
         private void SaveProperties()
         {
             Preferences.Set("PBoxLastSearchedFolder", (int)BoxLastSearchedFolder.State);
-            Preferences.Set("PBoxResultsPerFile", int.Parse(BoxResultsPerFile.StringValue));
-            Preferences.Set("PBoxFileSize", int.Parse(BoxFileSize.StringValue));
-            Preferences.Set("PBoxPdfSize", int.Parse(BoxPdfSize.StringValue));
+            if (int.TryParse(BoxResultsPerFile.StringValue, out int resultsPerFile))
+                Preferences.Set("PBoxResultsPerFile", resultsPerFile);
+            if (int.TryParse(BoxFileSize.StringValue, out int fileSize))
+                Preferences.Set("PBoxFileSize", fileSize);
+            if (int.TryParse(BoxPdfSize.StringValue, out int pdfSize))
+                Preferences.Set("PBoxPdfSize", pdfSize);
             Preferences.Set("PCheckDocx", (int)CheckDocx.State);
             Preferences.Set("PCheckOdt", (int)CheckOdt.State);
             Preferences.Set("PCheckPdf", (int)CheckPdf.State);

@@ -266,11 +266,12 @@ namespace NorroVik
         }
 
         /// <summary>
-        /// Clears earlier results and the log, and resets the progress counters before a new load.
+        /// Drops earlier results and clears the log, and resets the progress counters before a new
+        /// load. A search still running keeps the dictionary it was given.
         /// </summary>
         protected void LoadFiles()
         {
-            dicFiles.Clear();
+            dicFiles = new Dictionary<string, string>();
             ClearLogFile();
             progressWidth = 0;
             progressPercent = 0;
@@ -438,7 +439,8 @@ namespace NorroVik
             currHtml = htmlLibrary.htmlHeader + html;
             WebView.LoadHtmlString(currHtml, null);
 
-            WindowController window = NSApplication.SharedApplication.MainWindow?.WindowController as WindowController;
+            // The view's own window: there is no main window while the app is not active.
+            WindowController window = View.Window.WindowController as WindowController;
 
             if (VariablesController.historyCounter < VariablesController.historyList.Count - 1)
             {

@@ -75,6 +75,7 @@ namespace AppKit
             NSViewController viewController = (NSViewController)Create(Destination(Connections(windowScene, "segue").First()));
             viewController.ViewDidLoad();
             windowController.Window.ContentViewController = viewController;
+            viewController.View.Window = windowController.Window;
             SharedApplication.MainWindow = windowController.Window;
             windowController.WindowDidLoad();
             SharedApplication.Delegate.DidFinishLaunching(new NSNotification());
@@ -289,6 +290,8 @@ namespace AppKit
 
         public virtual NSObject RepresentedObject { get; set; }
 
+        public NSView View { get; } = new NSView();
+
         public virtual void ViewDidLoad()
         {
         }
@@ -301,6 +304,7 @@ namespace AppKit
 
     public class NSView : NSObject
     {
+        public NSWindow Window { get; internal set; }
     }
 
     public class NSControl : NSView

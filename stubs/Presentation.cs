@@ -1,15 +1,18 @@
 // Stand-in for Syncfusion.Presentation, a paid package: only the members that the program calls,
-// handing on to DocumentFormat.OpenXml. Slides come in the presentation's order, and each text
-// shape's paragraphs as lines.
+// handing on to DocumentFormat.OpenXml. Slides come in the presentation's order with their top-level
+// items: a text shape gives its paragraphs as lines; a picture, table, group or connector is an
+// item that is not a shape.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using A = DocumentFormat.OpenXml.Drawing;
 using P = DocumentFormat.OpenXml.Presentation;
 
 namespace Syncfusion.Presentation
 {
-    public interface IPresentation
+    public interface IPresentation : IDisposable
     {
         ISlides Slides { get; }
     }
@@ -52,10 +55,18 @@ namespace Syncfusion.Presentation
                 foreach (P.SlideId slideId in part.Presentation.SlideIdList.Elements<P.SlideId>())
                 {
                     ShapeList shapes = new ShapeList();
-                    foreach (P.Shape shape in ((SlidePart)part.GetPartById(slideId.RelationshipId)).Slide.Descendants<P.Shape>())
+                    foreach (OpenXmlElement item in ((SlidePart)part.GetPartById(slideId.RelationshipId)).Slide.CommonSlideData.ShapeTree.ChildElements)
                     {
-                        IEnumerable<A.Paragraph> paragraphs = shape.TextBody?.Elements<A.Paragraph>() ?? Enumerable.Empty<A.Paragraph>();
-                        shapes.Add(new TextShape { Text = string.Join("\n", paragraphs.Select(p => p.InnerText)) });
+                        P.Shape shape = item as P.Shape;
+                        if (shape != null)
+                        {
+                            IEnumerable<A.Paragraph> paragraphs = shape.TextBody?.Elements<A.Paragraph>() ?? Enumerable.Empty<A.Paragraph>();
+                            shapes.Add(new TextShape { Text = string.Join("\n", paragraphs.Select(p => p.InnerText)) });
+                        }
+                        else if (item is P.Picture || item is P.GraphicFrame || item is P.GroupShape || item is P.ConnectionShape)
+                        {
+                            shapes.Add(new SlideItem());
+                        }
                     }
                     slides.Add(shapes);
                 }
@@ -66,11 +77,20 @@ namespace Syncfusion.Presentation
         class SlideList : List<ISlide>, ISlides, IPresentation
         {
             public ISlides Slides => this;
+
+            // The document was closed once read, so nothing is left to release.
+            public void Dispose()
+            {
+            }
         }
 
         class ShapeList : List<ISlideItem>, IShapes, ISlide
         {
             public IShapes Shapes => this;
+        }
+
+        class SlideItem : ISlideItem
+        {
         }
 
         class TextShape : IShape, ITextBody

@@ -108,11 +108,13 @@ namespace NorroVik.Tests
             app.Send("ButtonReload:");
             app.WaitFor(() => app.View.flagIsSearchDone == 2);
             Assert.Equal(2, app.View.dicFiles.Count);
+            var searched = app.View.dicFiles;
 
             string other = Docs("c.txt", "third");
             app.Send("TextFieldBrowse=" + other, "ButtonRefresh:");
             app.WaitFor(() => app.View.flagIsSearchDone == 2);
             Assert.Equal("third", app.View.dicFiles.Values.Single());
+            Assert.Equal(2, searched.Count);
 
             app.Send("TextFieldBrowse=", "reload:");
             Assert.Contains("Nothing to reload!", app.Output.ToString());
@@ -148,7 +150,15 @@ namespace NorroVik.Tests
 
             string docs = Docs("a.txt", "The quick brown fox. The Quick Brown dog. A quick browning.", "b.txt", "Only a slow fox.");
             app.Read(docs);
-            string results = app.Search("quick brown");
+            NSWindow window = NSApplication.SharedApplication.MainWindow;
+            PropertyInfo mainWindow = typeof(NSApplication).GetProperty("MainWindow");
+            // The results come while the app is not active, with no main window.
+            app.Send("TextFieldSearch=quick brown", "ButtonSearch:");
+            mainWindow.SetValue(NSApplication.SharedApplication, null);
+            app.WaitFor(() => app.Html.Contains("matches of"));
+            mainWindow.SetValue(NSApplication.SharedApplication, window);
+            Assert.True(Arrow(app, "ArrowLeftDesign"));
+            string results = app.Html;
             Assert.Contains("3 matches of", results);
             Assert.Contains("in 1 files", results);
             Assert.Contains("<span class='found'>Quick Brown</span>", results);
@@ -268,6 +278,9 @@ namespace NorroVik.Tests
             app.Send("Preferences...");
             Assert.Contains("BoxResultsPerFile=5", app.Output.ToString());
             Assert.Contains("CheckPdf=1", app.Output.ToString());
+            app.Send("BoxFileSize=", "CheckPdf=0", "ButtonOk:", "Preferences...");
+            Assert.Contains("BoxFileSize=100 BoxPdfSize=10", app.Output.ToString());
+            Assert.Contains("CheckPdf=0", app.Output.ToString());
         }
 
         [Fact]

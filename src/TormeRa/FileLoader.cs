@@ -216,7 +216,7 @@ namespace TormeRa
 
         public void StartTimer()
         {
-            this.stopWatch.Start();
+            this.stopWatch.Restart();
         }
         public void StopTimer()
         {
@@ -356,8 +356,9 @@ namespace TormeRa
             FileInfo info = new FileInfo(filePath);
 
             // Integer division truncates the size to whole megabytes. For example, a 10.9 MB file
-            // counts as 10 and passes a limit of 10.
-            long fileSize = info.Length / 1048576;//size in MB
+            // counts as 10 and passes a limit of 10. A file gone since it was listed counts as 0, and
+            // its reader logs the error.
+            long fileSize = info.Exists ? info.Length / 1048576 : 0;//size in MB
 
             int maxFileSize = 0;
 
@@ -393,6 +394,7 @@ namespace TormeRa
             // the latest run.
             this.ClearLogFile();
             this.allFilesList = Enumerable.Empty<string>();
+            this.dicFiles = new Dictionary<string, string>();
             this.maxFilesReached = 0;
 
             this.StartTimer();
@@ -662,16 +664,19 @@ namespace TormeRa
         {
             string pptxText = "";
             try {
-            IPresentation presentation = Presentation.Open(filePath);
+            using (IPresentation presentation = Presentation.Open(filePath))
+            {
             //To get all the slides from presentation.
             ISlides slides = presentation.Slides;
             foreach (ISlide slide in slides)
             {
+                // Pictures, tables and groups are slide items but not shapes, and hold no text body.
                 foreach (ISlideItem item in slide.Shapes)
                 {
-                    IShape shape = (IShape)item;
-                    pptxText += shape.TextBody.Text + "\n";
+                    if (item is IShape shape)
+                        pptxText += shape.TextBody.Text + "\n";
                 }
+            }
             }
             }
             catch (Exception e)
