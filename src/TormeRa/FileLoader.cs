@@ -110,12 +110,11 @@ namespace TormeRa
         {
             int allFiles = 0;//For maxFiles check
             string extension;
+            // Subfolders are appended to dirsList while the loop below walks it by index, so it
+            // works as a breadth-first queue.
             List<string> dirsList = new List<string> { path };
-            // newDir is the same list as dirsList, not a copy. Subfolders are appended to it while
-            // the loop below walks it by index, so it works as a breadth-first queue.
-            List<string> newDir = dirsList;
-            // size tracks how many folders are in newDir. It grows at line 151, so folders found
-            // during the loop are visited too.
+            // size tracks how many folders are in dirsList. It grows as subfolders are added, so
+            // folders found during the loop are visited too.
             int size = 1;
             List<string> dirFilesList = new List<string>();
             // Enumeration stops at 10% more matches than maxFiles. With maxFiles = 50 it stops at
@@ -158,10 +157,10 @@ namespace TormeRa
                 try
                 {
                     // Only this folder's direct children are listed here. Deeper levels are
-                    // reached when the loop gets to their index in newDir.
-                    foreach (string d in Directory.EnumerateDirectories(newDir[x], "*", SearchOption.TopDirectoryOnly))
+                    // reached when the loop gets to their index in dirsList.
+                    foreach (string d in Directory.EnumerateDirectories(dirsList[x], "*", SearchOption.TopDirectoryOnly))
                     {
-                        newDir.Add(d);
+                        dirsList.Add(d);
                         size++;
 
                         //Then files in subdirs
@@ -191,7 +190,7 @@ namespace TormeRa
                 }
                 catch (Exception e)
                 {
-                    this.LogReadingError(newDir[x], e.Message);
+                    this.LogReadingError(dirsList[x], e.Message);
                 }
 
             }
@@ -233,16 +232,12 @@ namespace TormeRa
         {
             int filesReadCount = 0;
 
-            foreach (string folder in this.allFilesList)
+            foreach (string filePath in this.allFilesList)
             {
-                string extension = GetFileExtension(folder);
+                string extension = GetFileExtension(filePath);
                 string fileText = "";
-                // The extension is wrapped as " .ext " to match whole entries of
-                // textFileExtensions. For example, "c" becomes " .c ", which is not found inside "
-                // .cs ".
-                string es = " ." + extension + " ";
                 //First check if file is to big
-                int bigFile = CheckSizeLimit(folder, extension);
+                int bigFile = CheckSizeLimit(filePath, extension);
 
                 // Files over the size limit are skipped entirely. They get no dictionary entry,
                 // are not counted and do not advance the progress bar.
@@ -250,44 +245,47 @@ namespace TormeRa
                 {
                     try
                     {
-                        if (textFileExtensions.Contains(es))
+                        // The extension is wrapped as " .ext " to match whole entries of
+                        // textFileExtensions. For example, "c" becomes " .c ", which is not found
+                        // inside " .cs ".
+                        if (textFileExtensions.Contains(" ." + extension + " "))
                         {
-                            fileText = GetTextFromTxt(folder);
+                            fileText = GetTextFromTxt(filePath);
                         }
                         else if (extension == "doc")
                         {
-                            fileText = GetTextFromDoc(folder);
+                            fileText = GetTextFromDoc(filePath);
                         }
                         else if (extension == "xls" || extension == "ppt")
                         {
-                            fileText = GetTextFilterReader(folder);
+                            fileText = GetTextFilterReader(filePath);
                         }
                         else if (extension == "docx")
                         {
-                            fileText = GetTextFromDocx(folder);
+                            fileText = GetTextFromDocx(filePath);
                         }
                         else if (extension == "odt")
                         {
-                            fileText = GetTextFromOdt(folder);
+                            fileText = GetTextFromOdt(filePath);
                             
                         }
                         else if (extension == "xlsx")
                         {
-                            fileText = GetTextFromXlsx(folder);
+                            fileText = GetTextFromXlsx(filePath);
 
                         }
                         else if (extension == "pptx")
                         {
-                            fileText = GetTextFromPptx(folder);
+                            fileText = GetTextFromPptx(filePath);
 
                         }
                         else if (extension == "pdf")
                         {
-                            fileText = GetTextFromPdf(folder);
+                            fileText = GetTextFromPdf(filePath);
                         }
                         else if (extension == "rtf")
                         {
-                            fileText = GetTextFromRtf(folder);
+                            fileText = GetTextFromRtf(filePath);
                         }
                         else
                         {
@@ -298,11 +296,11 @@ namespace TormeRa
                         // Results are keyed by path, so a path read twice overwrites its entry.
                         // The readers return "" on failure, so a failed file still gets an entry
                         // with empty text.
-                        dicFiles[folder] = fileText;
+                        dicFiles[filePath] = fileText;
                     }
                     catch(Exception e)
                     {
-                        this.LogReadingError(folder, e.Message + " Main");
+                        this.LogReadingError(filePath, e.Message + " Main");
                         //Continue to next file
                     }
 
@@ -418,8 +416,7 @@ namespace TormeRa
                     // This uses integer division, so it yields a whole number of progress ticks
                     // per file. For example, 30 files give 100 / 30 = 3 ticks each, and 90 ticks
                     // in all.
-                    decimal stepAux = 100 / this.filesCount;
-                    this.filesReadAdvance = (int)Math.Floor(stepAux);
+                    this.filesReadAdvance = 100 / this.filesCount;
                     if (filesReadAdvance == 0)
                     {
                         filesReadAdvance = 1;
@@ -433,8 +430,7 @@ namespace TormeRa
 
                 // Integer division gives the number of files per tick. For example, 250 files give
                 // 2, so the bar advances after every second file read.
-                decimal aux = this.filesCount / 100;
-                this.filesReadStep = (int)Math.Floor(aux);
+                this.filesReadStep = this.filesCount / 100;
                 if (filesReadStep == 0)
                 {
                     filesReadStep = 1;
@@ -584,11 +580,9 @@ namespace TormeRa
 
                 string fileText = "";
 
-                var Elements = new IFilterTextReader.FilterReader(filePath);
-
-                using (TextReader TR = Elements)
+                using (TextReader reader = new IFilterTextReader.FilterReader(filePath))
                 {
-                    fileText = TR.ReadToEnd();
+                    fileText = reader.ReadToEnd();
                 }
 
                 return fileText;
