@@ -64,7 +64,7 @@ namespace NorroVik
         }
 
         //test
-        public string OhShit(string result)
+        public string GetTextViewValue(string result)
         {
             NSTextView textView = new NSTextView();
             textView.InsertText((NSString)result);
@@ -249,9 +249,9 @@ namespace NorroVik
                     if (url != null)
                     {
                         var path = url.Path;
-                        TextFieldBrowse.StringValue = path.ToString();
-                        File.WriteAllText(fileBrowsePath, path.ToString());//file RW
-                        selectedFolderPath = path.ToString();
+                        TextFieldBrowse.StringValue = path;
+                        File.WriteAllText(fileBrowsePath, path);//file RW
+                        selectedFolderPath = path;
                         // Marked busy before the load starts so searches and reloads are refused
                         // until it completes.
                         flagIsSearchDone = 1;
@@ -425,8 +425,7 @@ namespace NorroVik
         /// </summary>
         public void AddHtml(string html)
         {
-            string result = currHtml + html;
-            currHtml = result;
+            currHtml = currHtml + html;
             WebView.LoadHtmlString(currHtml, null);
         }
 
